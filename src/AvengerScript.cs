@@ -516,6 +516,13 @@ namespace WorkingAvenger
                         VehicleinCargoBay = null;
                         SaveLoad.SavedVehicle = null;
                     }
+                    if (e.KeyCode == System.Windows.Forms.Keys.Q)
+                    {
+                        // Q removes the stored vehicle, so the help text stops and E does nothing
+                        // more until another vehicle is stored.
+                        SaveLoad.Delete();
+                        VehicleinCargoBay = null;
+                    }
                 }
             }
 
@@ -586,10 +593,13 @@ namespace WorkingAvenger
                                 Config.Save();
 
                                 // The player's current vehicle and its roof mod are recorded so
-                                // the save store can recreate them inside.
-                                SaveLoad.VehicleId = GTA.Game.Player.Character.CurrentVehicle;
-                                SaveLoad.RoofId = GTA.Game.Player.Character.CurrentVehicle.GetMod(VehicleMod.Roof);
-                                SaveLoad.Save();
+                                // the save store can recreate them inside. On foot nothing is stored.
+                                if (GTA.Game.Player.Character.CurrentVehicle != null)
+                                {
+                                    SaveLoad.VehicleId = GTA.Game.Player.Character.CurrentVehicle;
+                                    SaveLoad.RoofId = GTA.Game.Player.Character.CurrentVehicle.GetMod(VehicleMod.Roof);
+                                    SaveLoad.Save();
+                                }
                                 // A short wait after saving, before the teleport, so the save
                                 // finishes while the player is still at the cargo door.
                                 Script.Wait(50);

@@ -260,6 +260,30 @@ namespace WorkingAvenger.Tests
         }
 
         [Fact]
+        public void QRemovesTheStoredCar()
+        {
+            Start();
+            CarryCarInside();
+            Player.SetIntoVehicle(Host.Vehicles.Single(), VehicleSeat.Driver);
+            Press(Keys.Q);
+            Assert.Empty(Host.Vehicles);
+            Assert.Null(Host.HelpText);
+            Press(Keys.E);
+            Assert.Empty(Host.Vehicles);
+        }
+
+        [Fact]
+        public void HAtTheOpenCargoDoorOnFootEntersWithNothingStored()
+        {
+            Start();
+            OpenCargoDoor();
+            Press(Keys.H);
+            Near(Exit, Player.Position);
+            Near(Parked, SavedSpawn);
+            Assert.Empty(Host.Vehicles);
+        }
+
+        [Fact]
         public void HAtTheExitLeavesAsThePilotAndDiscardsTheStoredCar()
         {
             Start();
