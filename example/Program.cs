@@ -21,7 +21,12 @@ static class Program
         {
             var words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#")) continue;
-            var error = words[0] == "show" ? Show() : Act(words, scripts);
+            if (words[0] == "show")
+            {
+                Show();
+                continue;
+            }
+            var error = Act(words, scripts);
             if (error != null) Console.WriteLine(error);
         }
         foreach (var script in scripts) Host.Dispose(script);
@@ -73,7 +78,7 @@ static class Program
         return null;
     }
 
-    static string Show()
+    static void Show()
     {
         var player = Game.Player.Character;
         Console.WriteLine("player at " + player.Position + (player.CurrentVehicle == null ? ", on foot" : ", driving " + player.CurrentVehicle.Model + " #" + player.CurrentVehicle.Handle));
@@ -84,6 +89,5 @@ static class Program
         foreach (var blip in Host.Blips) Console.WriteLine("blip " + blip.Name + " at " + blip.Position);
         Console.WriteLine("help text: " + (Host.HelpText ?? "none"));
         foreach (var marker in Host.Markers) Console.WriteLine("marker: " + marker);
-        return null;
     }
 }

@@ -289,8 +289,8 @@ namespace WorkingAvenger.Tests
             Start();
             CarryCarInside();
             Press(Keys.H);
-            var avenger = Host.Vehicles.Single();
-            Assert.Equal(VehicleHash.Avenger.ToString(), avenger.Model.ToString());
+            var avenger = Avengers.Single();
+            Assert.Single(Host.Vehicles);
             Near(Parked, avenger.Position);
             Assert.Equal(new[] { 0, 0 }, new[] { avenger.GetMod(VehicleMod.Roof), avenger.GetMod(VehicleMod.Livery) });
             Assert.True(avenger.GetPedOnSeat(VehicleSeat.Driver).IsPlayer);
