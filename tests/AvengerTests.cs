@@ -50,6 +50,8 @@ namespace WorkingAvenger.Tests
         static void Near(Vector3 expected, Vector3 actual) =>
             Assert.True(World.GetDistance(expected, actual) < 0.01f, "expected " + expected + ", got " + actual);
 
+        static int[] RoofAndLivery(Vehicle vehicle) => new[] { vehicle.GetMod(VehicleMod.Roof), vehicle.GetMod(VehicleMod.Livery) };
+
         void Frames(int count = 1)
         {
             for (int i = 0; i < count; i++) Host.Frame(scripts);
@@ -122,7 +124,7 @@ namespace WorkingAvenger.Tests
             var avenger = Avengers.Single();
             Near(Spawn, avenger.Position);
             Assert.Equal(VehicleColor.MatteBlack, avenger.PrimaryColor);
-            Assert.Equal(new[] { 1, 7 }, new[] { avenger.GetMod(VehicleMod.Roof), avenger.GetMod(VehicleMod.Livery) });
+            Assert.Equal(new[] { 1, 7 }, RoofAndLivery(avenger));
             MoveTo(Spawn + new Vector3(400, 0, 0));
             Assert.Empty(Avengers);
             MoveTo(Spawn + new Vector3(50, 0, 0));
@@ -207,7 +209,7 @@ namespace WorkingAvenger.Tests
             MoveTo(Spawn + new Vector3(400, 0, 0));
             MoveTo(Spawn);
             avenger = Avengers.Single();
-            Assert.Equal(new[] { 1, 2 }, new[] { avenger.GetMod(VehicleMod.Roof), avenger.GetMod(VehicleMod.Livery) });
+            Assert.Equal(new[] { 1, 2 }, RoofAndLivery(avenger));
         }
 
         [Fact]
@@ -252,7 +254,7 @@ namespace WorkingAvenger.Tests
             var avenger = Avengers.Single();
             Near(Parked, avenger.Position);
             Assert.False(avenger.FreezePosition);
-            Assert.Equal(new[] { 0, 0 }, new[] { avenger.GetMod(VehicleMod.Roof), avenger.GetMod(VehicleMod.Livery) });
+            Assert.Equal(new[] { 0, 0 }, RoofAndLivery(avenger));
             Assert.Same(stored, Player.CurrentVehicle);
             Near(new Vector3(Parked.X, Parked.Y + 25, 0), stored.Position);
             Near(Parked, SavedSpawn);
@@ -292,7 +294,7 @@ namespace WorkingAvenger.Tests
             var avenger = Avengers.Single();
             Assert.Single(Host.Vehicles);
             Near(Parked, avenger.Position);
-            Assert.Equal(new[] { 0, 0 }, new[] { avenger.GetMod(VehicleMod.Roof), avenger.GetMod(VehicleMod.Livery) });
+            Assert.Equal(new[] { 0, 0 }, RoofAndLivery(avenger));
             Assert.True(avenger.GetPedOnSeat(VehicleSeat.Driver).IsPlayer);
             Assert.False(avenger.FreezePosition);
         }
