@@ -16,7 +16,9 @@ namespace WorkingAvenger
     /// </summary>
     public class AvengerScript : GTA.Script
     {
-        private ScriptSettings Config;
+        // One settings object for every instance, so the reset that ResetAvengerLOC makes through its
+        // own AvengerScript writes the same values that this script's menu and keys have set.
+        private static ScriptSettings Config;
         MenuPool modMenuPool;
         UIMenu mainMenu;
         UIMenu Options;
@@ -222,6 +224,8 @@ namespace WorkingAvenger
             // the Avenger field. It then saves at once so the next spawn uses the same choice.
             Colours.OnItemSelect += delegate (UIMenu sender, UIMenuItem item, int index)
             {
+                // On foot, with the menu left open, there is no vehicle to customize.
+                if (GTA.Game.Player.Character.CurrentVehicle == null) return;
                 if (item == noweapons)
                 {
                     Vehicle Vehicle = GTA.Game.Player.Character.CurrentVehicle;
@@ -315,8 +319,9 @@ namespace WorkingAvenger
                     if (Avenger != null)
                     {
                         // The position is recorded before the player is moved, so leaving the
-                        // interior can recreate the Avenger where it was.
+                        // interior can recreate the Avenger where it was and make that the spawn point.
                         AvengerPos = Avenger.Position;
+                        AvengerPosSave = Avenger.Position;
                         Avenger.FreezePosition = true;
                         InInterior = true;
                         GTA.Game.Player.Character.Position = ExitAvenger;
@@ -564,6 +569,8 @@ namespace WorkingAvenger
                         // flying without a pilot.
                         GTA.Game.Player.Character.SetIntoVehicle(Avenger, VehicleSeat.Driver);
                         Avenger.FreezePosition = false;
+                        // Leaving is all this press does; the menu toggle below is for H while flying.
+                        return;
 
                     }
 

@@ -42,6 +42,14 @@ namespace WorkingAvenger {
             ResetBlip.Color = BlipColor.Blue;
         }
 
+        protected override void Dispose(bool disposing) {
+            if (disposing) {
+                // Both blips this script made, its own and its AvengerScript's, go with it.
+                ResetBlip.Remove();
+                AvengerMain.AvengerBlip.Remove();
+            }
+        }
+
         public void OptionsFun() {
             // The reset item sits two levels down: Command Center, then Options, then this second
             // Options submenu.

@@ -206,6 +206,10 @@ namespace WorkingAvenger.Tests
                 Assert.Equal(weapons, avenger.GetMod(VehicleMod.Roof));
                 Assert.Equal(weapons, Setting("Weapons"));
             }
+            // Out of the Avenger with the menu still open, a choice has no vehicle to act on.
+            MoveTo(Spawn + new Vector3(3, 0, 0));
+            Press(Keys.Up, Keys.Return);
+            Assert.Equal(1, Setting("Weapons"));
             MoveTo(Spawn + new Vector3(400, 0, 0));
             MoveTo(Spawn);
             avenger = Avengers.Single();
@@ -238,6 +242,10 @@ namespace WorkingAvenger.Tests
             Near(Parked, Main.AvengerPos);
             Near(Exit, Player.Position);
             Assert.Empty(Host.Vehicles);
+            // Leaving makes the spot the Avenger is recreated at the spawn point.
+            Press(Keys.H);
+            Near(Parked, Main.AvengerSpawn);
+            Near(Parked, Main.AvengerBlip.Position);
         }
 
         [Fact]
@@ -302,7 +310,10 @@ namespace WorkingAvenger.Tests
         [Fact]
         public void TheResetPointPutsTheSpawnPointBack()
         {
-            Start("X=10\nY=20\nZ=30\n");
+            Start();
+            // A livery bought and a spawn point saved in flight; the reset keeps the livery.
+            Fly().Position = Parked;
+            Press(Keys.H, Keys.Return, Keys.Down, Keys.Return, Keys.Right, Keys.Down, Keys.Return, Keys.Back, Keys.Back, Keys.Back, Keys.F);
             Assert.Contains(Host.Blips, b => b.Name == "Reset Avenger Position" && b.Color == BlipColor.Blue);
             var marker = "Red VerticalCylinder at " + ResetPos;
             MoveTo(ResetPos + new Vector3(61, 0, 0));
@@ -315,6 +326,7 @@ namespace WorkingAvenger.Tests
             Press(Keys.E, Keys.Return, Keys.Return, Keys.Return);
             Near(Spawn, SavedSpawn);
             Near(Spawn, SavedPosition);
+            Assert.Equal(1, Setting("Livery"));
         }
 
         [Fact]
