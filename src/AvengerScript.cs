@@ -201,23 +201,23 @@ namespace WorkingAvenger
             UIMenuItem noweapons = new UIMenuItem("No weapons ");
             Colours.AddItem(noweapons);
 
-            UIMenuItem Weapons1 = new UIMenuItem("Front Turret");
-            Colours.AddItem(Weapons1);
+            UIMenuItem FrontTurret = new UIMenuItem("Front Turret");
+            Colours.AddItem(FrontTurret);
 
-            UIMenuItem Weapons2 = new UIMenuItem("Front, Rear, Side Turrets");
-            Colours.AddItem(Weapons2);
+            UIMenuItem AllTurrets = new UIMenuItem("Front, Rear, Side Turrets");
+            Colours.AddItem(AllTurrets);
 
-            UIMenuItem Options1 = new UIMenuItem("Open Cargo Bay");
-            menu1.AddItem(Options1);
+            UIMenuItem OpenCargoBay = new UIMenuItem("Open Cargo Bay");
+            menu1.AddItem(OpenCargoBay);
 
-            UIMenuItem Options0 = new UIMenuItem("Close Cargo Bay");
-            menu1.AddItem(Options0);
+            UIMenuItem CloseCargoBay = new UIMenuItem("Close Cargo Bay");
+            menu1.AddItem(CloseCargoBay);
 
-            UIMenuItem Options2 = new UIMenuItem("Enter Cargo Bay");
-            menu1.AddItem(Options2);
+            UIMenuItem EnterCargoBay = new UIMenuItem("Enter Cargo Bay");
+            menu1.AddItem(EnterCargoBay);
 
-            UIMenuItem Options3 = new UIMenuItem("AutoPilot");
-            menu1.AddItem(Options3);
+            UIMenuItem AutoPilot = new UIMenuItem("AutoPilot");
+            menu1.AddItem(AutoPilot);
 
             
             // Each customization choice acts on whatever vehicle the player is sitting in, not on
@@ -239,7 +239,7 @@ namespace WorkingAvenger
                     Config.Save();
                 }
 
-                if (item == Weapons2)
+                if (item == AllTurrets)
                 {
                     Vehicle Vehicle = GTA.Game.Player.Character.CurrentVehicle;
                     Function.Call(Hash.SET_VEHICLE_MOD_KIT, Vehicle.Handle, 0);
@@ -249,7 +249,7 @@ namespace WorkingAvenger
                     Config.Save();
                 }
 
-                if (item == Weapons1)
+                if (item == FrontTurret)
                 {
                     Vehicle Vehicle = GTA.Game.Player.Character.CurrentVehicle;
                     Function.Call(Hash.SET_VEHICLE_MOD_KIT, Vehicle.Handle, 0);
@@ -276,7 +276,7 @@ namespace WorkingAvenger
 
             menu1.OnItemSelect += delegate (UIMenu sender, UIMenuItem item, int index)
             {
-                if (item == Options3)
+                if (item == AutoPilot)
                 {
                     if (Avenger != null)
                     {
@@ -296,7 +296,7 @@ namespace WorkingAvenger
                 }
 
                 //Open cargo bay
-                if (item == Options1)
+                if (item == OpenCargoBay)
                 {
                     if (Avenger != null)
                     {
@@ -305,7 +305,7 @@ namespace WorkingAvenger
                 }
 
                 //close cargo bay
-                if (item == Options0)
+                if (item == CloseCargoBay)
                 {
                     if (Avenger != null)
                     {
@@ -314,7 +314,7 @@ namespace WorkingAvenger
                 }
 
                 //Enter cargo bay
-                if (item == Options2)
+                if (item == EnterCargoBay)
                 {
                     if (Avenger != null)
                     {

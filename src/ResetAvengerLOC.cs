@@ -54,10 +54,10 @@ namespace WorkingAvenger {
             // The reset item sits two levels down: Command Center, then Options, then this second
             // Options submenu.
             UIMenu Spawn = modMenuPool.AddSubMenu(Options, "Options");
-            var Options1 = new UIMenuItem("Reset Avenger Position");
-            Spawn.AddItem(Options1);
+            var ResetPosition = new UIMenuItem("Reset Avenger Position");
+            Spawn.AddItem(ResetPosition);
             Spawn.OnItemSelect += delegate (UIMenu sender, UIMenuItem item, int index) {
-                if (item == Options1) {
+                if (item == ResetPosition) {
                     // Always passes the fixed AvengerOriginalpos coordinates, never the aircraft's
                     // current position.
                     AvengerMain.Save(AvengerOriginalpos.X, AvengerOriginalpos.Y, AvengerOriginalpos.Z);
