@@ -13,16 +13,16 @@ namespace WorkingAvenger
         // The spot in the cargo bay, a few units from the interior point ExitAvenger.
         static readonly Vector3 CargoBay = new Vector3(509.432f, 4756.900f, -70.000f);
 
-        public Vehicle VehicleId;
-        public int RoofId;
+        public Vehicle CarriedVehicle;
+        public int RoofMod;
         public Vehicle SavedVehicle;
 
         Model? savedModel;
 
         public void Save()
         {
-            savedModel = VehicleId.Model;
-            VehicleId.Delete();
+            savedModel = CarriedVehicle.Model;
+            CarriedVehicle.Delete();
         }
 
         public void LoadAV()
@@ -30,7 +30,7 @@ namespace WorkingAvenger
             if (savedModel == null) return;
             SavedVehicle = World.CreateVehicle(savedModel.Value, CargoBay);
             Function.Call(Hash.SET_VEHICLE_MOD_KIT, SavedVehicle.Handle, 0);
-            SavedVehicle.SetMod(VehicleMod.Roof, RoofId, true);
+            SavedVehicle.SetMod(VehicleMod.Roof, RoofMod, true);
             savedModel = null;
         }
 

@@ -603,8 +603,8 @@ namespace WorkingAvenger
                                 // the save store can recreate them inside. On foot nothing is stored.
                                 if (GTA.Game.Player.Character.CurrentVehicle != null)
                                 {
-                                    SaveLoad.VehicleId = GTA.Game.Player.Character.CurrentVehicle;
-                                    SaveLoad.RoofId = GTA.Game.Player.Character.CurrentVehicle.GetMod(VehicleMod.Roof);
+                                    SaveLoad.CarriedVehicle = GTA.Game.Player.Character.CurrentVehicle;
+                                    SaveLoad.RoofMod = GTA.Game.Player.Character.CurrentVehicle.GetMod(VehicleMod.Roof);
                                     SaveLoad.Save();
                                 }
                                 // A short wait after saving, before the teleport, so the save
